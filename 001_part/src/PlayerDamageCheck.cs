@@ -1,0 +1,33 @@
+using UnityEngine;
+using Boo.Lang.Runtime;
+
+[System.Serializable]
+public class PlayerDamageCheck : MonoBehaviour {
+	
+	
+	
+	Actor actor;
+	
+	public void Start () {
+		actor = (Actor) collider.transform.root.GetComponent(typeof(Actor));
+	}
+	
+	public void OnCollisionEnter(Collision collision) {
+		if (!actor.dead) {
+			foreach (ContactPoint contact in collision.contacts) {
+				if(contact.otherCollider.transform.root.gameObject != transform.root.gameObject) {
+					float impact = collision.relativeVelocity.magnitude;
+					float mass = contact.otherCollider.rigidbody.mass;
+					
+					StartCoroutine(actor.Impact(impact, mass, transform));
+					break;
+				}
+			}
+		}
+	}
+
+	public void OnTriggerStay(Collider collider) {
+		if (collider.transform.root.gameObject.name == "Water")
+			StartCoroutine(actor.Impact("Water", transform));
+	}
+}
