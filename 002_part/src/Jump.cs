@@ -113,6 +113,14 @@ public class Jump : MonoBehaviour {
 	}
 	
 	void Falling(){
+		// Lands once the ground is within the ball's reach below it.
+		RaycastHit hit;
+		if(player.state == Player.State.Jumping){
+			player.state = Player.State.Falling;
+		}
+		else if(Physics.Raycast(player.part["ball"].position, Vector3.down, out hit) && hit.distance <= player.part["ball"].collider.bounds.size.y){
+			player.state = Player.State.Standing;
+		}
 	}
 	
 	void AlignToVector(Transform part, Vector3 axis, Vector3 direction, float applyedForce){
