@@ -86,9 +86,7 @@ public class Health : MonoBehaviour {
 			health = 0;
 			if(canDie == by){
 				if(deathSound.Length > 0 && player.state != Player.State.Dead){
-					// Random.Range with int bounds excludes the upper bound, so the last clip in
-					// each sound array is never picked; a one-element array always plays index 0.
-					int i = Random.Range(0,deathSound.Length-1);
+					int i = Random.Range(0,deathSound.Length);
 					SoundAtPoint(deathSound[i], player.part["head"].position, 1f, 1f);
 				}
 				player.state = Player.State.Dead;
@@ -108,7 +106,7 @@ public class Health : MonoBehaviour {
 				stunTimer = maxStunTime;
 				if(player.state != Player.State.Stunned && stunSound.Length > 0 && stunRetriggerDelay <= 0){
 					float pitch = Random.Range(0.9f, 1.1f);
-					int i = Random.Range(0,stunSound.Length-1);
+					int i = Random.Range(0,stunSound.Length);
 					SoundAtPoint(stunSound[i], player.part["head"].position, 1f, pitch);
 					stunRetriggerDelay = Random.Range(1f, 2f);
 				}
@@ -123,7 +121,7 @@ public class Health : MonoBehaviour {
 				stunTimer = Mathf.Clamp(timer, 0, maxStunTime);
 				if(player.state != Player.State.Stunned && stunSound.Length > 0 && stunRetriggerDelay <= 0){
 					float pitch = Random.Range(0.9f, 1.1f);
-					int i = Random.Range(0,stunSound.Length-1);
+					int i = Random.Range(0,stunSound.Length);
 					SoundAtPoint(stunSound[i], player.part["head"].position, 1f, pitch);
 					stunRetriggerDelay = Random.Range(1f, 2f);
 				}
@@ -132,7 +130,7 @@ public class Health : MonoBehaviour {
 				blink.eye = 0.1f;
 				if(hurtSound.Length > 0 && hurtRetriggerDelay <= 0){
 					float pitch = Random.Range(0.9f, 1.1f);
-					int i = Random.Range(0,hurtSound.Length-1);
+					int i = Random.Range(0,hurtSound.Length);
 					SoundAtPoint(hurtSound[i], player.part["head"].position, 1f, pitch);
 					hurtRetriggerDelay = Random.Range(1f, 2f);
 				}
@@ -142,14 +140,14 @@ public class Health : MonoBehaviour {
 					// Impact speed is passed as the volume, so faster punches sound louder.
 					float volume = collision.relativeVelocity.magnitude;
 					float pitch = Random.Range(0.5f, 0.75f);
-					int i = Random.Range(0,punchSound.Length-1);
+					int i = Random.Range(0,punchSound.Length);
 					SoundAtPoint(punchSound[i], collision.contacts[0].point, volume, pitch);
 					leftPunchRetriggerDelay = 0.3f;
 				}
 				if(collision.collider.name == "rightHand" && rightPunchRetriggerDelay <= 0){
 					float volume = collision.relativeVelocity.magnitude;
 					float pitch = Random.Range(0.5f, 0.75f);
-					int i = Random.Range(0,punchSound.Length-1);
+					int i = Random.Range(0,punchSound.Length);
 					SoundAtPoint(punchSound[i], collision.contacts[0].point, volume, pitch);
 					rightPunchRetriggerDelay = 0.3f;
 				}

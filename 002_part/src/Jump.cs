@@ -124,15 +124,13 @@ public class Jump : MonoBehaviour {
 	}
 	
 	void AlignToVector(Transform part, Vector3 axis, Vector3 direction, float applyedForce){
-		// Both overloads use player.applyedForce, not the applyedForce argument, so the scaled
-		// values passed by callers have no effect.
-		part.rigidbody.AddForceAtPosition(-axis, direction.normalized * player.applyedForce, ForceMode.Impulse);
-		part.rigidbody.AddForceAtPosition(axis, -direction.normalized * player.applyedForce, ForceMode.Impulse);
+		part.rigidbody.AddForceAtPosition(-axis, direction.normalized * applyedForce, ForceMode.Impulse);
+		part.rigidbody.AddForceAtPosition(axis, -direction.normalized * applyedForce, ForceMode.Impulse);
 		
 	}
 	
 	void Straighten(Transform partA, Transform partB, Vector3 direction,float applyedForce){
-		partA.rigidbody.AddForce(direction * player.applyedForce, ForceMode.Impulse);
-		partB.rigidbody.AddForce(-direction * player.applyedForce, ForceMode.Impulse);
+		partA.rigidbody.AddForce(direction * applyedForce, ForceMode.Impulse);
+		partB.rigidbody.AddForce(-direction * applyedForce, ForceMode.Impulse);
 	}
 }

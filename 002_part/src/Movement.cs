@@ -128,13 +128,13 @@ public class Movement : MonoBehaviour {
 	}
 	
 	void AlignToVector(Transform part, Vector3 axis, Vector3 direction, float applyedForce){
-		part.rigidbody.AddForceAtPosition(-axis, direction.normalized * player.applyedForce, ForceMode.Impulse);
-		part.rigidbody.AddForceAtPosition(axis, -direction.normalized * player.applyedForce, ForceMode.Impulse);
+		part.rigidbody.AddForceAtPosition(-axis, direction.normalized * applyedForce, ForceMode.Impulse);
+		part.rigidbody.AddForceAtPosition(axis, -direction.normalized * applyedForce, ForceMode.Impulse);
 	}
 	
 	void Straighten(Transform partA, Transform partB, Vector3 direction,float applyedForce){
-		partA.rigidbody.AddForce(direction * player.applyedForce, ForceMode.Impulse);
-		partB.rigidbody.AddForce(-direction * player.applyedForce, ForceMode.Impulse);
+		partA.rigidbody.AddForce(direction * applyedForce, ForceMode.Impulse);
+		partB.rigidbody.AddForce(-direction * applyedForce, ForceMode.Impulse);
 	}
 	
 	void MoveLeg(Transform chest, Transform thigh, Transform leg, int position){
