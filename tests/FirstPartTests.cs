@@ -24,16 +24,19 @@ public class FirstPartTests : Scene {
 	
 	[Fact]
 	public void ActorJumpsOffTheGroundThenAQuarterInWaterAfterTheLock () {
+		// A press is used by the next physics step.
 		Run("A_1");
+		Run("");
 		Assert.Equal(300, Body("Actor/Body Upper Collider").velocity.y, 3);
 		Assert.False(actor.onGround);
 		
 		Run("set Actor inWater true");
-		Run("");
 		Run("A_1");
+		Run("");
 		Assert.Equal(300, Body("Actor/Body Upper Collider").velocity.y, 3);
 		Run("*5");
 		Run("A_1");
+		Run("");
 		Assert.Equal(375, Body("Actor/Body Upper Collider").velocity.y, 3);
 	}
 	
@@ -55,7 +58,9 @@ public class FirstPartTests : Scene {
 		Run("hit Actor/Ball with Bullet at 25");
 		Run("hit Actor/Head with Bullet at 15");
 		Run("hit Actor/Head with Player 0/ball at 100");
+		Run("hit Actor/Head with Ground at 100");
 		Assert.Equal(100, actor.currentHealth);
+		Assert.DoesNotContain("Exception", output.ToString());
 		Assert.False(actor.unconscious);
 		
 		Run("hit Actor/Ball with Bullet at 40");
@@ -204,12 +209,17 @@ public class FirstPartTests : Scene {
 		Run("Horizontal=1, *10");
 		Assert.Equal(4, Turn("Ragdoll/left_leg_lower", "Horizontal=1"), 3);
 		
-		float up = Body("Ragdoll/body_upper").velocity.y;
 		Run("Jump");
+		float up = Body("Ragdoll/body_upper").velocity.y;
+		Run("");
 		Assert.Equal(up + 90, Body("Ragdoll/body_upper").velocity.y, 3);
 		
 		foreach (string part in new[] { "head", "body_upper", "body_lower" })
 			GameObject.Find("Ragdoll/" + part).transform.position += Vector3.up;
+		// With no input, pushed on in the walking direction as hard as by input.
+		float side = Body("Ragdoll/body_upper").velocity.x;
+		Run("");
+		Assert.Equal(side + 2, Body("Ragdoll/body_upper").velocity.x, 3);
 		float forward = Body("Ragdoll/body_upper").velocity.z;
 		// Legs bent in the air.
 		Assert.Equal(1, Turn("Ragdoll/left_leg_lower", "Vertical=-1"), 3);

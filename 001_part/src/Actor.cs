@@ -48,6 +48,11 @@ public class Actor : MonoBehaviour {
 	public bool waterIsCold;
 	
 	public bool canJump = true;
+	// The press is read each frame in Update and used by the next physics step.
+	bool jumpPressed;
+	
+	float countdown;
+	int knockouts;
 
 	public void Start () {
 		head = transform.Find("Head");
@@ -76,6 +81,8 @@ public class Actor : MonoBehaviour {
 		if (player > 0) {
 			if (Input.GetButtonDown("Back_" + player))
 				Application.LoadLevel(Application.loadedLevel);
+			if (Input.GetButtonDown("A_" + player))
+				jumpPressed = true;
 		}
 	}
 	
@@ -124,10 +131,11 @@ public class Actor : MonoBehaviour {
 				StartCoroutine(JumpCheck(currentJumpStrength));
 			}
 		}
+		jumpPressed = false;
 	}
 	
 	public IEnumerator JumpCheck(float currentJumpStrength) {
-		if (Input.GetButtonDown("A_" + player) && canJump) {
+		if (jumpPressed && canJump) {
 			if (onGround) {
 				bodyUpper.rigidbody.AddForce(Vector3.up * currentJumpStrength, ForceMode.Impulse);
 				onGround = false;
@@ -216,7 +224,7 @@ public class Actor : MonoBehaviour {
 			StartCoroutine(MakeSound("hurt"));
 			
 		}	
-		if (currentHealth <= 0) {
+		if (!dead && currentHealth <= 0) {
 			currentHealth = 0;
 			dead = true;
 			head.renderer.material.color = normalColor - new Color(0.5f, 0.5f, 0.5f);
@@ -237,13 +245,16 @@ public class Actor : MonoBehaviour {
 	public IEnumerator Knockout (float time) {
 		if (time > 3)
 			time = 3;
+		// Only the last knockout still running wakes the actor.
+		knockouts++;
 		unconscious = true;
 		yield return new WaitForSeconds(time);
-		unconscious = false;
+		knockouts--;
+		if (knockouts == 0)
+			unconscious = false;
 	}
 	
 	public void BalanceCheck() {
-		float countdown = 0;
 		if (balanced) {
 			Vector3 pos1 = Vector3.up;
 			Vector3 pos2 = transform.up;

@@ -78,7 +78,7 @@ public class Grab : MonoBehaviour {
 				}
 			}
 			else {
-				if (contact.otherCollider.transform != transform.parent.gameObject && grabbing && !holdingSomething) {
+				if (contact.otherCollider.transform != transform.parent && grabbing && !holdingSomething) {
 					holdingSomething = true;
 					HingeJoint joint = gameObject.AddComponent<HingeJoint>();
 					joint.connectedBody = collision.rigidbody;

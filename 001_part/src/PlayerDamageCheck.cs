@@ -17,7 +17,8 @@ public class PlayerDamageCheck : MonoBehaviour {
 			foreach (ContactPoint contact in collision.contacts) {
 				if(contact.otherCollider.transform.root.gameObject != transform.root.gameObject) {
 					float impact = collision.relativeVelocity.magnitude;
-					float mass = contact.otherCollider.rigidbody.mass;
+					// A static collider has no body, and so no mass to hurt with.
+					float mass = contact.otherCollider.rigidbody ? contact.otherCollider.rigidbody.mass : 0;
 					
 					StartCoroutine(actor.Impact(impact, mass, transform));
 					break;

@@ -40,6 +40,9 @@ public class playerControllerExample1 : MonoBehaviour {
 	/// </summary>
 	bool onGround;
 	
+	// The press is read each frame in Update and used by the next physics step.
+	bool jumpPressed;
+	
 	[HideInInspector]
 	public bool detachedHead;
 	[HideInInspector]
@@ -80,6 +83,11 @@ public class playerControllerExample1 : MonoBehaviour {
 		targetHeightHead = Vector3.Distance(transform.position, head.position);
 		targetHeightBodyUpper = Vector3.Distance(transform.position, bodyUpper.position);
 		targetHeightBodyLower = Vector3.Distance(transform.position, bodyLower.position);
+	}
+	
+	void Update () {
+		if (Input.GetButtonDown("Jump"))
+			jumpPressed = true;
 	}
 	
 	/// <summary>
@@ -187,7 +195,8 @@ public class playerControllerExample1 : MonoBehaviour {
 		
 		//Jumping, if player presses spacebar, or presses down on joystick
 		//calls jump function for each of the major body parts, passes targetHeight var to them
-		if (Input.GetButtonDown("Jump")) {
+		if (jumpPressed) {
+			jumpPressed = false;
 			if (!detachedLeftLeg || !detachedRightLeg) {
 				Jump(bodyLower, targetHeightBodyLower);
 				if (!detachedBodyUpper) {
@@ -207,11 +216,12 @@ public class playerControllerExample1 : MonoBehaviour {
 				// onGround was refreshed by Stand at the top of this step, unless no leg is
 				// attached.
 				if (Input.GetAxis("Horizontal") != 0 || Input.GetAxis("Vertical") != 0) {
-					// Unscaled here, so full input gives an impulse of 2 per physics step. With no
-					// input the previous direction is kept.
+					// Unscaled here, and the push is held to 1 long, so full input gives an impulse
+					// of 2 per physics step. With no input the previous direction is kept; one kept
+					// from walking is scaled by 1000, and pushes 2 as well.
 					targetDirection = new Vector3(Input.GetAxis("Horizontal"), 0, Input.GetAxis("Vertical"));
 				}
-				bodyUpper.rigidbody.AddForce(targetDirection * 2, ForceMode.Impulse);
+				bodyUpper.rigidbody.AddForce((targetDirection.magnitude > 1 ? targetDirection.normalized : targetDirection) * 2, ForceMode.Impulse);
 			}
 			
 			//change his legs position if he's in the air, so they're not straight

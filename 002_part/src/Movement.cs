@@ -39,7 +39,6 @@ public class Movement : MonoBehaviour {
 				else{
 					Running();
 					player.state = Player.State.Running;
-					runTimer += Time.deltaTime;
 				}
 			}
 		}
