@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// 002_part: the two fighters of the example's scene.
+// The later fighter: the two fighters of the example's scene.
 public class FighterTests : Scene {
 	
 	Player player => Get<Player>("Player 0");

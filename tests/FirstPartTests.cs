@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// 001_part: the Actor and the scripts beside it, in the example's scene.
+// The first version: the Actor and the scripts beside it, in the example's scene.
 public class FirstPartTests : Scene {
 	
 	Actor actor => Get<Actor>("Actor");
