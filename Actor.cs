@@ -256,9 +256,7 @@ public class Actor : MonoBehaviour {
 	
 	public void BalanceCheck() {
 		if (balanced) {
-			Vector3 pos1 = Vector3.up;
-			Vector3 pos2 = transform.up;
-			if (Vector3.Distance(pos1, pos2) > 0.75f) {
+			if (Vector3.Distance(Vector3.up, transform.up) > 0.75f) {
 				balanced = false;
 				countdown = UnityEngine.Random.Range(0.5f, 2.5f);
 				StartCoroutine(Knockout(countdown));

@@ -16,7 +16,7 @@ public class Grab : MonoBehaviour {
 	public bool debugMode;
 	
 	public void Start () {
-		actor = (Actor) collider.transform.root.GetComponent(typeof(Actor));
+		actor = collider.transform.root.GetComponent<Actor>();
 		player = actor.player;
 	}
 	
@@ -36,13 +36,13 @@ public class Grab : MonoBehaviour {
 			else {
 				grabbing = false;
 				holdingSomething = false;
-				Destroy(GetComponent(typeof(HingeJoint)) as HingeJoint);
+				Destroy(GetComponent(typeof(HingeJoint)));
 			}
 			
 			if (actor.unconscious || actor.dead) {
 				grabbing = false;
 				holdingSomething = false;
-				Destroy(GetComponent(typeof(HingeJoint)) as HingeJoint);
+				Destroy(GetComponent(typeof(HingeJoint)));
 			}
 		}
 		
@@ -56,13 +56,13 @@ public class Grab : MonoBehaviour {
 			else {
 				grabbing = false;
 				holdingSomething = false;
-				Destroy(GetComponent(typeof(HingeJoint)) as HingeJoint);
+				Destroy(GetComponent(typeof(HingeJoint)));
 			}
 			
 			if (actor.unconscious || actor.dead) {
 				grabbing = false;
 				holdingSomething = false;
-				Destroy(GetComponent(typeof(HingeJoint)) as HingeJoint);
+				Destroy(GetComponent(typeof(HingeJoint)));
 			}
 		}
 	}

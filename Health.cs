@@ -77,14 +77,13 @@ public class Health : MonoBehaviour {
 	}
 	
 	public void TakeDamage(Collision collision, float damage, bool weakSpot){
-		bool by = true;
 		if(weakSpot){
 			damage *= 2;
 		}
 		health -= damage;
 		if(health <= 0){
 			health = 0;
-			if(canDie == by){
+			if(canDie){
 				if(deathSound.Length > 0 && player.state != Player.State.Dead){
 					int i = Random.Range(0,deathSound.Length);
 					SoundAtPoint(deathSound[i], player.part["head"].position, 1f, 1f);
@@ -116,9 +115,7 @@ public class Health : MonoBehaviour {
 			// Hits above stunThreshold add a tenth of the damage to the stun timer, capped at
 			// maxStunTime: with the timer at 0, a 30 damage hit gives a 3 second stun.
 			if(damage > stunThreshold){
-				float timer = stunTimer;
-				timer += damage/10;
-				stunTimer = Mathf.Clamp(timer, 0, maxStunTime);
+				stunTimer = Mathf.Clamp(stunTimer + damage/10, 0, maxStunTime);
 				if(player.state != Player.State.Stunned && stunSound.Length > 0 && stunRetriggerDelay <= 0){
 					float pitch = Random.Range(0.9f, 1.1f);
 					int i = Random.Range(0,stunSound.Length);

@@ -9,7 +9,7 @@ public class PlayerDamageCheck : MonoBehaviour {
 	Actor actor;
 	
 	public void Start () {
-		actor = (Actor) collider.transform.root.GetComponent(typeof(Actor));
+		actor = collider.transform.root.GetComponent<Actor>();
 	}
 	
 	public void OnCollisionEnter(Collision collision) {
